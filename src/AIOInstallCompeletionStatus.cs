@@ -1,0 +1,11 @@
+namespace Ixtelin.AIOInstallManager
+{
+    public enum AIOInstallCompeletionStatus
+    {
+        Success,
+        SuccessRestart,
+        Error,
+        UnsupportedOS,
+        declinedUAC
+    }
+}
