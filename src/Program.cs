@@ -113,7 +113,7 @@ namespace Ixtelin.AIOInstallManager
                     // launch exits without touching running RzSynapse processes.
                     QuitIfAlreadyRunning();
                     // Any process whose name starts with "RzSynapse" is killed; a failure on one
-                    // process ends the loop, logs only the message and lets startup continue.
+                    // process is logged and the loop goes on to the next.
                     KillIxtelinSynapseProcesses(_logger);
 
                     _logger.Debug("{0}: Kill any outstanding instances of Synapse", MethodBase.GetCurrentMethod().Name);
@@ -224,7 +224,7 @@ namespace Ixtelin.AIOInstallManager
                 // The mutex is requested with initial ownership; isCreated is false when another
                 // process already holds a mutex of this name, which is how a second instance is
                 // detected.
-                Mutex mtx = new Mutex(true, mutexName, out isCreated);
+                mtx = new Mutex(true, mutexName, out isCreated);
                 if (!isCreated)
                 {
                     _logger.Debug("{0}: is already running", Util.GetProcessExeName());
@@ -261,7 +261,14 @@ namespace Ixtelin.AIOInstallManager
                     if (process.ProcessName.StartsWith("RzSynapse"))
                     {
                         _logger.Debug("{0}: Killing: [{1}]", MethodBase.GetCurrentMethod().Name, process.ToString());
-                        process.Kill();
+                        try
+                        {
+                            process.Kill();
+                        }
+                        catch (Exception ex)
+                        {
+                            _logger.Debug("{0}: {1}", MethodBase.GetCurrentMethod().Name, ex.Message);
+                        }
                     }
                 }
 
@@ -278,6 +285,8 @@ namespace Ixtelin.AIOInstallManager
         static string optionAdminNamedPipe = "";
         static Storage_Project optionProjectType = default(Storage_Project);
         static bool runningAsAdminSubProcess = false;
+        // Held for the life of the process, so the collector never releases the instance mutex.
+        static Mutex mtx = null;
         static ILogger _logger = null;
 
     }
