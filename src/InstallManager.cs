@@ -457,13 +457,13 @@ namespace Ixtelin.AIOInstallManager
                                     {
                                         var name = instance["Name"] as string;
                                         var cmdLine = instance["CommandLine"] as string;
-                                        // The command line must match the uninstall arguments
-                                        // exactly, ignoring case, so an MsiExec run for any other
-                                        // product does not hold this loop.
+                                        // The command line, which starts with the exe path, must
+                                        // end with the uninstall arguments, ignoring case, so an
+                                        // MsiExec run for any other product does not hold this loop.
                                         if ((!string.IsNullOrEmpty(name)) &&
                                             (!string.IsNullOrEmpty(cmdLine)) &&
                                             (string.Compare(name, "MsiExec.exe", true) == 0) &&
-                                            (string.Compare(cmdLine, "/quiet /x {0D78BEE2-F8FF-4498-AF1A-3FF81CED8AC6}", true) == 0))
+                                            cmdLine.EndsWith("/quiet /x {0D78BEE2-F8FF-4498-AF1A-3FF81CED8AC6}", StringComparison.OrdinalIgnoreCase))
                                         {
                                             bMsiExe = true;
                                             _logger.Debug("{0}, MsiExec.exe is still running", MethodBase.GetCurrentMethod().Name);
@@ -619,10 +619,11 @@ namespace Ixtelin.AIOInstallManager
                                         try
                                         {
                                             _logger.Debug("{0}: Reading [{1}]", MethodBase.GetCurrentMethod().Name, srcPath);
-                                            ZipFile zipFile = ZipFile.Read(srcPath);
-
-                                            _logger.Debug("{0}: Extracting to [{1}]", MethodBase.GetCurrentMethod().Name, dstPath);
-                                            zipFile.ExtractAll(dstPath, ExtractExistingFileAction.OverwriteSilently);
+                                            using (ZipFile zipFile = ZipFile.Read(srcPath))
+                                            {
+                                                _logger.Debug("{0}: Extracting to [{1}]", MethodBase.GetCurrentMethod().Name, dstPath);
+                                                zipFile.ExtractAll(dstPath, ExtractExistingFileAction.OverwriteSilently);
+                                            }
                                             _logger.Debug("{0}: Extraction completed successfully", MethodBase.GetCurrentMethod().Name);
 
                                             success = true;
