@@ -263,10 +263,10 @@ namespace Ixtelin.AIOInstallManager
 
             try
             {
-                var tempFolder = exeName.Substring(0, index);
-                downloadFolder = Path.Combine(tempFolder, MainStorage.AIODownloadFolderName);
-                manifestName = Path.Combine(tempFolder, MainStorage.AIODownloadFolderName, MainStorage.AIOManifestName);
-                _logger.Debug("{0}: baseFolder = {1}", MethodBase.GetCurrentMethod().Name, tempFolder);
+                var baseFolder = exeName.Substring(0, index);
+                downloadFolder = Path.Combine(baseFolder, MainStorage.AIODownloadFolderName);
+                manifestName = Path.Combine(baseFolder, MainStorage.AIODownloadFolderName, MainStorage.AIOManifestName);
+                _logger.Debug("{0}: baseFolder = {1}", MethodBase.GetCurrentMethod().Name, baseFolder);
 
                 if (!File.Exists(manifestName))
                 {
@@ -274,7 +274,7 @@ namespace Ixtelin.AIOInstallManager
                     return false;
                 }
 
-                var deviceFile = Path.Combine(tempFolder, MainStorage.AIODownloadFolderName, MainStorage.AIODeviceNames);
+                var deviceFile = Path.Combine(baseFolder, MainStorage.AIODownloadFolderName, MainStorage.AIODeviceNames);
                 if (File.Exists(deviceFile))
                 {
                     devicePids.AddRange(File.ReadLines(deviceFile));
@@ -317,7 +317,7 @@ namespace Ixtelin.AIOInstallManager
                 }
 
                 // Get installlist
-                installList = new AIOUpdates(manifestList, tempFolder, null);
+                installList = new AIOUpdates(manifestList, baseFolder, null);
 
                 // Kill parent process
                 Process parentProcess = null;
