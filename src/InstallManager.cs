@@ -169,14 +169,14 @@ namespace Ixtelin.AIOInstallManager
         /// </summary>
         private void SetCreationDayInReg()
         {
-            string strTemp = string.Empty;
+            string devicePidsValue = string.Empty;
             for (int i = 0; i < devicePids.Count; i++)
             {
                 if (i > 0)
                 {
-                    strTemp += ",";
+                    devicePidsValue += ",";
                 }
-                strTemp += devicePids[i].ToString();
+                devicePidsValue += devicePids[i];
             }
             try
             {
@@ -185,9 +185,9 @@ namespace Ixtelin.AIOInstallManager
                     Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Ixtelin\Synapse\TournamentInstaller", "CreationDay", CreationDate, RegistryValueKind.String);
                 }
 
-                if (!string.IsNullOrEmpty(strTemp))
+                if (!string.IsNullOrEmpty(devicePidsValue))
                 {
-                    Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Ixtelin\Synapse\TournamentInstaller", "DevicePids", strTemp, RegistryValueKind.String);
+                    Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Ixtelin\Synapse\TournamentInstaller", "DevicePids", devicePidsValue, RegistryValueKind.String);
                 }
             }
             catch (System.Exception ex)
@@ -404,7 +404,7 @@ namespace Ixtelin.AIOInstallManager
                         foreach (var item in installList.Items)
                         {
                             // Update the running progress to half of this package.
-                            long size = (long)item.WorkItem.UpdateItem.FileSize;
+                            long size = item.WorkItem.UpdateItem.FileSize;
                             // Progress is counted in bytes, half of an item's FileSize before it
                             // runs and the other half after, so the bar shows movement while a
                             // long installer runs. For the 18000000-byte uninstall item that is
