@@ -747,8 +747,7 @@ namespace Ixtelin.AIOInstallManager
 
                 _logger.Debug("{0}: HideUpdateManager: {1}; ", MethodBase.GetCurrentMethod().Name, itemUpdate.HideUpdateManager);
 
-                FileInfo f = new FileInfo(appPath);
-                string strWorkingDir = f.Directory.FullName;
+                string strWorkingDir = new FileInfo(appPath).Directory.FullName;
 
                 // Launch App
                 RzProcess process = Utilities.LaunchApp(appPath, itemUpdate.InstallerArguments, strWorkingDir, itemUpdate.AdminPrivilegeRequired, true);
@@ -873,8 +872,7 @@ namespace Ixtelin.AIOInstallManager
             itemUpdate.InstallationPriority = 0;
             itemUpdate.AdminPrivilegeRequired = true;
 
-            UpdaterWorkItem workItem = new UpdaterWorkItem(itemUpdate, UpdaterWorkAction.WA_Uninstall);
-            return workItem;
+            return new UpdaterWorkItem(itemUpdate, UpdaterWorkAction.WA_Uninstall);
         }
 
         private bool Is7OrGreater()

@@ -97,8 +97,6 @@ namespace Ixtelin.AIOInstallManager
         {
             try
             {
-                string pipeName = optionAdminNamedPipe;
-
                 // configure log4net
                 string projectName = Singleton<MainStorage>.Instance.ProjectNameString(optionProjectType);
                 // Logging is configured before anything else in this method, because _logger is
@@ -125,10 +123,10 @@ namespace Ixtelin.AIOInstallManager
                         // instance shares, e.g. "Setup-3f2a..." for Setup.exe.
                         Utilities.RUMNamedPipeName = Path.GetFileNameWithoutExtension(Util.GetProcessExeName()) + "-" + Guid.NewGuid().ToString();
                     }
-                    else if (!String.IsNullOrEmpty(pipeName))
+                    else if (!String.IsNullOrEmpty(optionAdminNamedPipe))
                     {
                         _logger.Debug("{0}: Got a valid named pipe for admin sub-process", MethodBase.GetCurrentMethod().Name);
-                        Utilities.RUMNamedPipeName = pipeName;
+                        Utilities.RUMNamedPipeName = optionAdminNamedPipe;
                     }
                     else
                     {
